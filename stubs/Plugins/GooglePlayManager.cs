@@ -1,0 +1,25 @@
+// Stands in for the Google Play games plug-in's leaderboards: keeps the best score per board.
+using System.Collections.Generic;
+
+public class GooglePlayManager
+{
+    public static readonly GooglePlayManager instance = new GooglePlayManager();
+
+    public Dictionary<string, long> scores = new Dictionary<string, long>();
+    public string shownLeaderBoard;
+
+    public void submitScore(string leaderboardId, long score)
+    {
+        long best;
+        if (!scores.TryGetValue(leaderboardId, out best) || score > best)
+            scores[leaderboardId] = score;
+    }
+
+    public void showLeaderBoardsUI() { }
+
+    public void showLeaderBoard(string name)
+    {
+        shownLeaderBoard = name;
+        UnityEngine.Debug.Log("Leaderboard: " + name);
+    }
+}

@@ -1,0 +1,16 @@
+// Stands in for the web portal's high-score call: keeps the best value per name.
+using System.Collections.Generic;
+
+public static class WebAPI
+{
+    static Dictionary<string, double> s_highScores = new Dictionary<string, double>();
+
+    public static IReadOnlyDictionary<string, double> HighScores { get { return s_highScores; } }
+
+    public static void UpdateHighScore(string name, double value)
+    {
+        double best;
+        if (!s_highScores.TryGetValue(name, out best) || value > best)
+            s_highScores[name] = value;
+    }
+}
