@@ -61,7 +61,7 @@ public class Host
             case "collide":
                 GameObject a = Find(words[1]);
                 GameObject b = Find(words[2]);
-                Collide(a, b, ((Vector2)(a.transform.position - b.transform.position)).normalized);
+                Collide(a, b, ((Vector2)(a.transform.position - b.transform.position)).normalized, HasTrigger(a) || HasTrigger(b));
                 break;
             case "push":
                 Find(Join(words, 1, 2)).transform.position += new Vector3(Number(words[words.Length - 2]), Number(words[words.Length - 1]), 0);
@@ -142,12 +142,12 @@ public class Host
         Collide(ball, target, -body.velocity.normalized);
     }
 
-    // Physics: the two touch; OnTriggerEnter2D where one has a trigger, else OnCollisionEnter2D on both.
-    static void Collide(GameObject a, GameObject b, Vector2 normal)
+    // Physics: the two touch; OnTriggerEnter2D for a trigger contact, else OnCollisionEnter2D on both.
+    static void Collide(GameObject a, GameObject b, Vector2 normal, bool trigger = false)
     {
         Vector2 relative = Velocity(a) - Velocity(b);
         Vector2 point = b.transform.position;
-        if (HasTrigger(a) || HasTrigger(b))
+        if (trigger)
         {
             a.SendMessage("OnTriggerEnter2D", b.collider2D, SendMessageOptions.DontRequireReceiver);
             b.SendMessage("OnTriggerEnter2D", a.collider2D, SendMessageOptions.DontRequireReceiver);

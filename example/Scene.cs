@@ -192,6 +192,8 @@ public static class Scene
         controller.m_mountainBack = Body("Mountains", background, 0, 10);
         controller.m_beachBack = Body("Beach", background, 0, 10);
         controller.m_cosmicBack = Body("Cosmos", background, 0, 10);
+        controller.m_beachBack.SetActive(false);
+        controller.m_cosmicBack.SetActive(false);
 
         GameObject clouds = Node("Clouds", background);
         controller.m_clouds = clouds;
@@ -388,7 +390,6 @@ public static class Scene
     static GameObject Cannon(string name)
     {
         GameObject root = Node(name, null);
-        root.transform.position = new Vector3(20, 1, 0);
         root.AddComponent<LineRenderer>();
         BaseCannon cannon = root.AddComponent<BaseCannon>();
         cannon.m_barrel = Node("Barrel", root);
@@ -407,6 +408,7 @@ public static class Scene
             Upgrade(BaseCannon.PROP_SIZE, 20, mass, mass * 5, 2), Upgrade(BaseCannon.PROP_SPEED, 20, 15, 40, 1),
             Upgrade(BaseCannon.PROP_INCOME, 20, 1, 3, 5) };
         cannon.m_spawnPrefab = Prefab(Ball("Cannonball").gameObject);
+        root.transform.position = new Vector3(20, 1, 0);
         return Prefab(root);
     }
 
@@ -476,13 +478,10 @@ public static class Scene
             mistress.AddComponent<Brick>();
             mistress.AddComponent<Mistress>();
         }
-        else
-        {
-            GameObject prince = Body("Prince", castle, 1, 8);
-            prince.AddComponent<Animator>();
-            prince.AddComponent<Brick>();
-            prince.AddComponent<Prince>();
-        }
+        GameObject prince = Body("Prince", castle, 1, 8);
+        prince.AddComponent<Animator>();
+        prince.AddComponent<Brick>();
+        prince.AddComponent<Prince>();
         AddBrick("Chest", castle, 5, 1).gameObject.AddComponent<Chest>();
         if (type == 1)
         {

@@ -96,6 +96,7 @@ public class Cinematic : MonoBehaviour
             gameObject.SetActive(false);
             Pause.UnPauseGame(PAUSE_IDENT);
             OnComplete();
+            OnComplete = null;
         }
     }
 

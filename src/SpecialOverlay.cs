@@ -6,6 +6,14 @@ public class SpecialOverlay : MonoBehaviour
     public string m_type;           // The special kind, as in GameSettings.m_specialTypes[].name.
     public string m_normalHitSound; // What the brick plays when a normal shot is blocked.
 
+    void Start()
+    {
+        if (m_type == "Ice")
+        {
+            GameUI.ConditionallyShowFTUE(GameUI.FTUE_TYPE.ICE);
+        }
+    }
+
     void OnCollisionEnter2D(Collision2D col)
     {
         Projectile projectile = col.gameObject.GetComponent<Projectile>();

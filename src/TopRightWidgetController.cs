@@ -17,6 +17,11 @@ public class TopRightWidgetController : MonoBehaviour
         m_upgradesPanel.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        Pause.UnPauseGame(PAUSE_IDENT);
+    }
+
     public void ToggleOptions()
     {
         Toggle(m_optionsPanel);

@@ -222,6 +222,7 @@ namespace UnityEngine
                     if (!c.m_started && !c.m_destroyed && ((Behaviour)c).enabled && c.gameObject.activeInHierarchy)
                     {
                         c.m_started = true;
+                        Call(c, "OnApplicationFocus", true);
                         Call(c, "Start", null);
                     }
                 }
