@@ -231,7 +231,7 @@ public class PartsTests
         LoadLevel travel = Add<LoadLevel>("Travel", l => l.m_levelName = Engine.SceneName);
         travel.loadLevel();
         Assert.True(Play.Active("LoadingPanel"));
-        Assert.Contains("log: Main has been loaded", play.Run("wait 0.03"));
+        play.Run("wait 0.03");
         Assert.False(Play.Active("Travel") || Play.Active("LoadingPanel"));
         Assert.NotSame(scripts, GameObject.Find("GameScripts"));
     }

@@ -21,6 +21,7 @@ namespace UnityEngine
         static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
         static bool s_loading;
         static bool s_loadPending;
+        static AsyncOperation s_loadOperation;
 
         public static Action SceneBuilder;
         public static string SceneName = "Main";
@@ -143,9 +144,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void RequestLoad()
+        internal static AsyncOperation RequestLoad()
         {
             s_loadPending = true;
+            return s_loadOperation = new AsyncOperation();
         }
 
         public static void Quit()
@@ -203,6 +205,7 @@ namespace UnityEngine
             {
                 s_loadPending = false;
                 LoadScene();
+                s_loadOperation.isDone = true;
             }
         }
 

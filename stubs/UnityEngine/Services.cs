@@ -172,10 +172,7 @@ namespace UnityEngine
                 Debug.LogError("Level '" + levelName + "' couldn't be loaded because it has not been added to the build settings.");
                 return null;
             }
-            Engine.RequestLoad();
-            AsyncOperation operation = new AsyncOperation();
-            operation.isDone = true;
-            return operation;
+            return Engine.RequestLoad();
         }
 
         public static void OpenURL(string url)
