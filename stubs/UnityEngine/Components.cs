@@ -44,13 +44,7 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 center;
-        public Vector2 size = Vector2.one;
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public Vector2 center;
-        public float radius = 0.5f;
+        public Vector2 size = new Vector2(1, 1);
     }
 
     public class Collider : Component
@@ -148,11 +142,6 @@ namespace UnityEngine
         }
 
         public void Pause()
-        {
-            m_playing = false;
-        }
-
-        public void Stop()
         {
             m_playing = false;
         }

@@ -769,9 +769,9 @@ namespace UnityEngine
             s_invokes.Add(state);
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        internal static void CancelInvoke(MonoBehaviour owner)
         {
-            s_invokes.RemoveAll(i => ReferenceEquals(i.m_owner, owner) && (method == null || i.m_method == method));
+            s_invokes.RemoveAll(i => ReferenceEquals(i.m_owner, owner));
         }
 
         static void RunInvokes()

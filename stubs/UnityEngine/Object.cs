@@ -263,19 +263,6 @@ namespace UnityEngine
             return parent != null && parent.gameObject.MatchesPath(path, index - 1, rooted);
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> found = new List<GameObject>();
-            foreach (GameObject go in Engine.SceneObjects())
-            {
-                if (go.activeInHierarchy && go.tag == tag)
-                {
-                    found.Add(go);
-                }
-            }
-            return found.ToArray();
-        }
-
         public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
         public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
@@ -346,12 +333,6 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine, null);
         }
 
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            IEnumerator routine = (IEnumerator)Engine.Call(this, methodName, value);
-            return Engine.StartCoroutine(this, routine, methodName);
-        }
-
         public void StopCoroutine(string methodName)
         {
             Engine.StopCoroutines(this, methodName);
@@ -369,12 +350,7 @@ namespace UnityEngine
 
         public void CancelInvoke()
         {
-            Engine.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvoke(this, methodName);
+            Engine.CancelInvoke(this);
         }
     }
 
@@ -468,11 +444,6 @@ namespace UnityEngine
             return new Vector3(Divide(p.x, m_localScale.x), Divide(p.y, m_localScale.y), Divide(p.z, m_localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
             position += relativeTo == Space.Self ? rotation * translation : translation;
@@ -503,13 +474,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public Transform Find(string name)
-        {
-            return FindChild(name);
-        }
-
-        public Transform root { get { return m_parent == null ? this : m_parent.root; } }
 
         public IEnumerator GetEnumerator()
         {

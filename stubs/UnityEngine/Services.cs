@@ -158,7 +158,6 @@ namespace UnityEngine
     {
         public static int targetFrameRate;
         public static int loadedLevel { get { return 0; } }
-        public static string loadedLevelName { get { return Engine.SceneName; } }
 
         public static void LoadLevel(int index)
         {
