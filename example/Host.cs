@@ -7,8 +7,12 @@ using UnityEngine;
 // input command into what Unity, NGUI or the player would do, and tells what changed on screen.
 public class Host
 {
+    // The methods that only the game's animation clips call.
+    static readonly string[] ANIMATION_EVENTS = { "OnAttack", "OnKilled" };
+
     Dictionary<string, string> m_labels = new Dictionary<string, string>();
     HashSet<string> m_panels = new HashSet<string>();
+    HashSet<Projectile> m_struck = new HashSet<Projectile>();
 
     public Host()
     {
@@ -47,7 +51,12 @@ public class Host
                 Engine.Frame();
                 break;
             case "slide":
-                Find(Join(words, 1, 1)).GetComponent<UIProgressBar>().value = Number(words[words.Length - 1]);
+                UIProgressBar bar = Find(Join(words, 1, 1)).GetComponent<UIProgressBar>();
+                if (bar == null)
+                {
+                    throw new ArgumentException(Join(words, 1, 1) + " is not a slider or progress bar");
+                }
+                bar.value = Number(words[words.Length - 1]);
                 break;
             case "drag":
                 UICamera.fallThrough.SendMessage("OnDrag", new Vector2(Number(words[1]), Number(words[2])), SendMessageOptions.DontRequireReceiver);
@@ -67,6 +76,10 @@ public class Host
                 Find(Join(words, 1, 2)).transform.position += new Vector3(Number(words[words.Length - 2]), Number(words[words.Length - 1]), 0);
                 break;
             case "anim":
+                if (Array.IndexOf(ANIMATION_EVENTS, words[words.Length - 1]) < 0)
+                {
+                    throw new ArgumentException(words[words.Length - 1] + " is not an animation event");
+                }
                 Find(Join(words, 1, 1)).SendMessage(words[words.Length - 1], SendMessageOptions.DontRequireReceiver);
                 break;
             case "show":
@@ -98,12 +111,21 @@ public class Host
         return go;
     }
 
-    // An NGUI click: OnClick to the object, nothing when its button is disabled; else a GUI button's text.
+    // An NGUI click: OnClick to the object, nothing when its button is disabled; else an item of a
+    // shown popup list, picked as NGUI's item click does; else a GUI button's text.
     void Click(string path)
     {
         GameObject go = GameObject.Find(path);
         if (go == null)
         {
+            foreach (UIPopupList list in UnityEngine.Object.FindObjectsOfType<UIPopupList>())
+            {
+                if (list.items.Contains(path))
+                {
+                    list.value = path;
+                    return;
+                }
+            }
             Engine.ClickGui(path);
             return;
         }
@@ -114,7 +136,8 @@ public class Host
         }
     }
 
-    // A cannonball of the current cannon, or the projectile of special ammo AMMO, strikes the object.
+    // The newest special projectile the player fired that has not struck yet, else a cannonball of
+    // the current cannon, strikes the object.
     void Hit(string[] words)
     {
         int last = words.Length - 1;
@@ -123,16 +146,18 @@ public class Host
         {
             last--;
         }
-        GameSettings.SpecialSettings special = GameObject.Find("GameScripts").GetComponent<GameSettings>().GetSpecialAmmoType(words[last]);
-        if (special != null)
-        {
-            last--;
-        }
         GameObject target = Find(string.Join(" ", words, 1, last));
-        BaseCannon cannon = UnityEngine.Object.FindObjectsOfType<BaseCannon>()[0];
-        cannon.SpawnManual(special != null ? special.specialProjectile : (GameObject)cannon.m_spawnPrefab);
         Projectile[] balls = UnityEngine.Object.FindObjectsOfType<Projectile>();
-        GameObject ball = balls[balls.Length - 1].gameObject;
+        Projectile shot = Array.FindLast(balls, b => b.m_type != "normal" && !m_struck.Contains(b));
+        if (shot == null)
+        {
+            BaseCannon cannon = UnityEngine.Object.FindObjectsOfType<BaseCannon>()[0];
+            cannon.SpawnManual((GameObject)cannon.m_spawnPrefab);
+            balls = UnityEngine.Object.FindObjectsOfType<Projectile>();
+            shot = balls[balls.Length - 1];
+        }
+        m_struck.Add(shot);
+        GameObject ball = shot.gameObject;
         Rigidbody2D body = ball.rigidbody2D;
         if (speed > 0)
         {
@@ -182,19 +207,33 @@ public class Host
         return parent == null ? go.name : PathOf(parent.gameObject) + "/" + go.name;
     }
 
-    // The labels whose text changed, panels that opened, URLs opened and Debug.Log lines.
+    // Every active label's text and popup list's value, by path.
+    static List<KeyValuePair<string, string>> Texts()
+    {
+        List<KeyValuePair<string, string>> texts = new List<KeyValuePair<string, string>>();
+        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+        {
+            texts.Add(new KeyValuePair<string, string>(PathOf(label.gameObject), label.text));
+        }
+        foreach (UIPopupList list in UnityEngine.Object.FindObjectsOfType<UIPopupList>())
+        {
+            texts.Add(new KeyValuePair<string, string>(PathOf(list.gameObject), list.value));
+        }
+        return texts;
+    }
+
+    // The labels and lists whose text changed, panels that opened, URLs opened and Debug.Log lines.
     public List<string> Changes()
     {
         List<string> lines = new List<string>();
         Dictionary<string, string> labels = new Dictionary<string, string>();
-        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+        foreach (KeyValuePair<string, string> label in Texts())
         {
-            string path = PathOf(label.gameObject);
             string text;
-            labels[path] = label.text;
-            if (!m_labels.TryGetValue(path, out text) || text != label.text)
+            labels[label.Key] = label.Value;
+            if (!m_labels.TryGetValue(label.Key, out text) || text != label.Value)
             {
-                lines.Add(path + ": " + label.text.Replace("\n", "\\n"));
+                lines.Add(label.Key + ": " + label.Value.Replace("\n", "\\n"));
             }
         }
         m_labels = labels;
@@ -225,9 +264,9 @@ public class Host
     List<string> Show()
     {
         List<string> lines = new List<string>();
-        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+        foreach (KeyValuePair<string, string> label in Texts())
         {
-            lines.Add(PathOf(label.gameObject) + ": " + label.text.Replace("\n", "\\n"));
+            lines.Add(label.Key + ": " + label.Value.Replace("\n", "\\n"));
         }
         foreach (UIPanel panel in UnityEngine.Object.FindObjectsOfType<UIPanel>())
         {

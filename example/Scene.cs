@@ -56,7 +56,12 @@ public static class Scene
 
         GameObject princess = Body("Princess", null, 24, 1);
         princess.tag = "Player";
-        princess.AddComponent<Animator>();
+        // The Princess's animator controller: she starts idle; a victory clip ends back in idle.
+        Animator animator = princess.AddComponent<Animator>();
+        animator.state = "Princess_Idle";
+        animator.transitions["Defeat"] = "Princess_Defeat";
+        animator.transitions["Reset"] = "Princess_Idle";
+        animator.transitions["Victory"] = "Princess_Idle";
         Princess princessScript = princess.AddComponent<Princess>();
         princessScript.m_dozeTime = 0.45f;
         princessScript.m_sleepTime = 0.55f;
@@ -437,7 +442,7 @@ public static class Scene
     static GameObject Knight()
     {
         GameObject go = Node("Knight", null);
-        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<Rigidbody2D>().drag = 2;
         go.AddComponent<BoxCollider2D>();
         Enemy enemy = go.AddComponent<Enemy>();
         enemy.m_dayObject = Node("Day", go);
@@ -498,7 +503,9 @@ public static class Scene
         if (type == 3)
         {
             GameObject bat = Body("CreepBat", castle, 4, 9);
-            bat.AddComponent<Brick>().m_useTexture = false;
+            Brick batBrick = bat.AddComponent<Brick>();
+            batBrick.m_useTexture = false;
+            batBrick.m_hitSound = "Block_Hit";
             bat.AddComponent<CreepBat>();
         }
         return Prefab(castle);
@@ -532,8 +539,8 @@ public static class Scene
         Label("BonusLabel", s_ui);
         controller.m_timerLabel = Label("TimerLabel", s_ui, "", false);
         UILabel moneyLabel = Label("MoneyLabel", s_ui);
-        Button("IncreaseDifficultyButton", s_ui, controller, "IncreaseDifficulty");
-        Button("DecreaseDifficultyButton", s_ui, controller, "DecreaseDifficulty");
+        Button("IncreaseDifficultyButton", s_ui, controller, "IncreaseDifficulty").isEnabled = false;
+        Button("DecreaseDifficultyButton", s_ui, controller, "DecreaseDifficulty").isEnabled = false;
 
         WorldMap map = Node("WorldMap", s_ui).AddComponent<WorldMap>();
         map.m_levelButtons = new UIButton[BRICK_NAMES.Length];

@@ -173,7 +173,7 @@ public class BaseCannon : UpgradeSpawner
         {
             m_spawnFrequency = Mathf.Min(0.1f, m_spawnFrequency);
             m_spawnMass = m_spawnMass * 4f;
-            m_spawnVelocity = m_spawnVelocity * 1.1f;
+            m_spawnSpeed = m_spawnSpeed * 1.1f;
             float x = Mathf.Min(m_spawnScale.x * 1.5f,1f);
             m_spawnScale.Set(x,x,x);
             m_nextSpawnTime = Time.timeSinceLevelLoad;

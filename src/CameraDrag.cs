@@ -30,7 +30,6 @@ public class CameraDrag : MonoBehaviour
 					listener.SendMessage ("OnScroll", delta2, SendMessageOptions.DontRequireReceiver);
 				}
 			}
-			m_prevPos = transform.position;
 			
 		} else if(Input.touchCount == 2 &&
 		          Input.GetTouch(0).phase == TouchPhase.Moved &&
@@ -49,6 +48,7 @@ public class CameraDrag : MonoBehaviour
 				OnZoom(wheel * 100);
 			}
 		}
+		m_prevPos = transform.position;
 	}
 	
 	public void addScrollListener(GameObject listener) {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// This class shows a burst of explosion particles (and plays a sound) where something blows up.
+// This class shows a burst of explosion particles where something blows up; its callers play the sound.
 public class ExplosionEffect : MonoBehaviour
 {
     protected static ExplosionEffect s_instance;
@@ -23,7 +23,6 @@ public class ExplosionEffect : MonoBehaviour
 
     void OnDeathEffect(Vector3 pos)
     {
-        AudioController.PlaySoundEffectAtLocation(pos, "Explosion");
         pos.z = 0.0f;
 
         for (int i = 0; i < m_particleCount; i++)

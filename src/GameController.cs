@@ -220,8 +220,6 @@ public class GameController : MonoBehaviour
         m_increaseDifficultyButton.isEnabled = CanIncreaseDifficulty();
         m_decreaseDifficultyButton.isEnabled = CanDecreaseDifficulty();
 
-        ResumeDefaultMusic();
-
         m_levelSelect.SetCurrentLevel( m_difficulty, GetMaxDifficultyUnlocked(), () =>
         {
             if ( m_difficulty < 22 )
@@ -237,6 +235,8 @@ public class GameController : MonoBehaviour
                 m_background.SetBackground( BackgroundController.BACKGROUND_TYPES.COSMIC );
             }
         } );
+
+        ResumeDefaultMusic();
 
         m_castle.SpawnCastle( m_brick.castles[m_castleType], difficulty );
     }
@@ -271,7 +271,7 @@ public class GameController : MonoBehaviour
             if ( diff == 0 )
             {
                 m_save.SetProgression( diff, brick.name, 0 );
-                retVal = 1;
+                retVal = castle == 0 ? 1 : 0;
             }
             // If its the first castle, make sure they beat 
             // the last brick type before letting them start.
@@ -283,7 +283,7 @@ public class GameController : MonoBehaviour
                     m_progression[prevBrick] >= prevBrickData.castles.Length )
                 {
                     m_save.SetProgression( diff, brick.name, 0 );
-                    retVal = 1;
+                    retVal = castle == 0 ? 1 : 0;
                 }
                 else
                 {
@@ -335,6 +335,7 @@ public class GameController : MonoBehaviour
         m_save.GetProfile().m_currentCastle = castle;
 
         WebAPI.UpdateHighScore( "Level", GetLevel() );
+        this.gameObject.GetComponent<LeaderboardController>().UpdateLeaderboard( LeaderboardController.LeaderboardTypes.LEVEL_REACHED, GetLevel() );
     }
 
     // Die callbacks

@@ -4,7 +4,6 @@ using UnityEngine;
 public class TimeOfDay : MonoBehaviour
 {
     public float m_dayLength = 600.0f;  // Seconds in a whole day.
-    public float m_startTime = 0.0f;    // Where the clock starts, 0..1.
 
     private static float s_dayLength = -1.0f;
     private static float s_dayTime = 0.0f;
@@ -14,13 +13,13 @@ public class TimeOfDay : MonoBehaviour
 
     public static float DayLength { get { return s_dayLength; } }
     public static float DayTime { get { return s_dayTime; } }
-    public static float halfDayTime { get { return (s_dayTime * 2.0f) % 1.0f; } }
+    public static float halfDayTime { get { return 1.0f - Mathf.Abs(s_dayTime * 2.0f - 1.0f); } }
     public static bool IsDay { get { return s_dayTime < 0.5f; } }
 
     void Awake()
     {
         s_dayLength = m_dayLength;
-        s_dayTime = m_startTime % 1.0f;
+        s_dayTime = 0.0f;
     }
 
     void Update()

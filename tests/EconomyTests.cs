@@ -169,17 +169,23 @@ public class EconomyTests : System.IDisposable
         play.Run("hit Brick1");
         Assert.Equal(full, brick.m_durability);
         Assert.True(Play.Playing("Ice_Blocked"));
-        play.Run("hit Brick1/IceOverlay(Clone) Bubble");
+        SpecialAmmoController ammo = Play.Get<SpecialAmmoController>("GameScripts");
+        ammo.AddAmmo("Bubble", 1);
+        play.Run("key Alpha2", "key Space", "wait 0.1", "hit Brick1/IceOverlay(Clone)");
         Assert.True(Play.Active("Brick1/IceOverlay(Clone)"));
 
-        play.Run("hit Brick1/IceOverlay(Clone) Ice");
+        Play.Money(5);
+        play.Run("click ShopButton", "click AmmoTabButton", "click BuyIceButton", "click ShopWindow/CloseButton");
+        play.Run("key Alpha1", "key Space", "wait 0.1", "hit Brick1/IceOverlay(Clone)");
         Assert.False(Play.Active("Brick1/IceOverlay(Clone)"));
         Assert.True(Play.Playing("Ice_Break"));
         Assert.False(brick.rigidbody2D.isKinematic);
         play.Run("hit Brick1 5", "wait 0.2");
         Assert.Equal(full - 5, brick.m_durability, 3);
 
-        play.Run("hit Brick2 OneHit", "wait 0.3");
+        // OneHit is sold for real money only: granted here in test code.
+        ammo.AddAmmo("OneHit", 1);
+        play.Run("click OneHitAmmoButton", "key Space", "wait 0.1", "hit Brick2", "wait 0.3");
         Assert.False(Play.Active("Brick2"));
     }
 
@@ -221,6 +227,7 @@ public class EconomyTests : System.IDisposable
         Assert.Equal(0.75f, Cannon.m_spawnScale.x);
         Projectile[] balls = Object.FindObjectsOfType<Projectile>();
         Assert.Equal(4f, balls[balls.Length - 1].rigidbody2D.mass);
+        Assert.Equal(15 * 1.1f, balls[balls.Length - 1].rigidbody2D.velocity.magnitude, 3);
         play.Run("wait 2");
         Assert.InRange(Play.Get<UISlider>("RageSlider").value, 0.4f, 0.6f);
 
@@ -292,6 +299,7 @@ public class EconomyTests : System.IDisposable
         play.Run("hit Chest2", "wait 0.5");
         Assert.Equal(20 + 20 + 6, Coins);
         Assert.Equal("level 5\nWood Part 1", Play.Text("LevelLabel"));
+        Assert.False(Enabled("IncreaseDifficultyButton"));
     }
 
     [Fact]

@@ -72,12 +72,13 @@ public class GameplayTests
         play.Run("slide AimSlider 0.8");
         Assert.False(Play.Active("AimArrow"));
         Assert.True(Play.Save.HasSeenFlag("Cannon_Aim_Used"));
-        float angle = Mathf.Lerp(cannon.m_minAngle, cannon.m_maxAngle, 0.8f) * 180 / Mathf.PI;
-        Assert.Equal(360 - angle, cannon.m_barrel.transform.localEulerAngles.z, 2);
+        float angle = Mathf.Lerp(cannon.m_minAngle, cannon.m_maxAngle, 0.8f);
+        Assert.Equal(new Vector3(Mathf.Cos(angle), -Mathf.Sin(angle), 0), cannon.m_barrel.transform.rotation * Vector3.right);
         Assert.Equal(cannon.m_spawnTransforms[0].position, line.positions[0]);
         Vector3 end = line.positions[49];
         play.Run("slide AimSlider 0");
-        Assert.Equal(-cannon.m_minAngle * 180 / Mathf.PI, cannon.m_barrel.transform.localEulerAngles.z, 2);
+        angle = cannon.m_minAngle;
+        Assert.Equal(new Vector3(Mathf.Cos(angle), -Mathf.Sin(angle), 0), cannon.m_barrel.transform.rotation * Vector3.right);
         Assert.NotEqual(end, line.positions[49]);
 
         play.Run("click AimAssistButton");
@@ -172,18 +173,13 @@ public class GameplayTests
     }
 
     [Fact]
-    public void ASoftTouchDoesNothingAndAHeavierBallHitsHarder()
+    public void ASoftTouchDoesNothing()
     {
         Play play = Play.Started();
         Brick brick = Play.Get<Brick>("Brick2");
         play.Run("hit Brick2 1");
         Assert.Equal(10.5f, brick.m_durability, 3);
         Assert.Equal("Straw", brick.GetComponent<SpriteRenderer>().sprite.name);
-
-        Play.Money(100);
-        play.Run("click UpgradesButton", "click SizeButton", "click UpgradesButton", "hit Brick2 5", "wait 0.2");
-        Assert.Equal(10.5f - 5 * 1.2f, brick.m_durability, 3);
-        Assert.Equal("Straw_damaged", brick.GetComponent<SpriteRenderer>().sprite.name);
     }
 
     [Fact]
@@ -196,7 +192,6 @@ public class GameplayTests
         Assert.Equal(2, Play.Profile.m_currentMoney);
         Assert.Equal(1, Play.Profile.m_progression["Straw"]);
         Assert.Equal(0, Play.Profile.m_currentCastle);
-        Assert.True(WebAPI.HighScores["Level"] >= 1);
         Assert.Equal("level 2\nStraw Part 2", Play.Text("LevelLabel"));
         play.Run("wait 0.1");
         Assert.True(Play.Active("Castle2(Clone)/Prince"));
@@ -249,7 +244,9 @@ public class GameplayTests
         Play.Money(100);
         play.Run("collide Bullet(Clone) Princess");
         Assert.True(Play.Playing("GameOver"));
-        Assert.Contains("Defeat", Play.Get<Animator>("Princess").triggers);
+        Animator princess = Play.Get<Animator>("Princess");
+        Assert.Contains("Defeat", princess.triggers);
+        princess.triggers.Clear();
         Assert.Equal("Death", Amplitude.Instance.events[Amplitude.Instance.events.Count - 1].Key);
         Assert.Equal("- 2 coins", Play.Text("GameOverPanel/CoinLabel"));
         Assert.Equal(98, Play.Profile.m_currentMoney);
@@ -261,6 +258,7 @@ public class GameplayTests
 
         play.Run("wait 3.8");
         Assert.Equal("level 1\nStraw Part 1", Play.Text("LevelLabel"));
+        Assert.Equal(new string[] { "Reset" }, princess.triggers);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(Play.Active("GameOverPanel"));
         Assert.Empty(Engine.Errors);

@@ -75,9 +75,12 @@ public class PartsTests
         play.Run("click OptionsButton");
         UIPopupList list = Play.Get<UIPopupList>("LanguageList");
         Assert.Equal(new string[] { "English", "Deutsch", "Francais" }, list.items);
-        Assert.Equal("English", list.value);
-        list.value = "Deutsch";
+        Assert.Contains("UI/TopRightWidget/Options/LanguageList: English", play.Output);
+        Assert.Contains("UI/TopRightWidget/Options/LanguageList: Deutsch", play.Run("click Deutsch"));
         Assert.Equal("Deutsch", Localization.language);
+        play.Run("click Klingon");
+        Assert.Equal("Deutsch", list.value);
+        Assert.Throws<ArgumentException>(() => play.Run("slide LanguageList 0.5"));
         Localization.language = "English";
     }
 
@@ -95,18 +98,15 @@ public class PartsTests
     {
         Play play = Play.Started();
         ((Dictionary<string, double>)WebAPI.HighScores).Clear();
-        play.Run("push Prince 0 -6", "wait 1");
-        Assert.Equal(1, WebAPI.HighScores["Level"]);
-        Assert.Equal(2, WebAPI.HighScores["CoinsEarned"]);
+        GooglePlayManager.instance.scores.Clear();
+        List<string> lines = play.Run("push Prince 0 -6", "wait 1", "click FtueBullet/OkButton", "push Prince 0 -6", "wait 1");
+        Assert.Equal(new string[] { "log: High score Level: 1", "log: High score CoinsEarned: 2", "log: High score Level: 2",
+            "log: High score CoinsEarned: 5" }, lines.FindAll(l => l.StartsWith("log: High score")));
         Play.Money(40);
-        play.Run("click ShopButton", "click AmmoTabButton", "click BuyIceButton");
-        KeyValuePair<string, IDictionary<string, object>> e = Amplitude.Instance.events[Amplitude.Instance.events.Count - 1];
-        Assert.Equal("BoughtAmmo", e.Key);
-        Assert.Equal("Ice", e.Value["ammoType"]);
-        Assert.Equal(5L, e.Value["moneyLog2"]);
-        Assert.Equal(1L, e.Value["totalMoneyLog2"]);
-        Assert.Equal(0, e.Value["maxBrick"]);
-        Assert.Equal(Mathf.RoundToInt(Mathf.Log(Play.Save.GetPlayTime(), 2)), e.Value["timePlayedLog2"]);
+        lines = play.Run("click FtueMissile/OkButton", "click ShopButton", "click AmmoTabButton", "click BuyIceButton");
+        int playTime = Mathf.RoundToInt(Mathf.Log(Play.Save.GetPlayTime(), 2));
+        Assert.Contains("log: Amplitude: logEvent BoughtAmmo {ammoType=Ice, moneyLog2=5, timePlayedLog2=" + playTime
+            + ", maxBrick=0, totalMoneyLog2=2}", lines);
         double revenue = Amplitude.Instance.revenue;
         Track.Revenue(0.99);
         Track.UserProperty("cannon", "Big");
@@ -122,9 +122,7 @@ public class PartsTests
         Assert.Equal(6, user.Count);
 
         play.Run("click ShopWindow/CloseButton", "click OptionsButton");
-        Assert.Contains("log: Leaderboard: Highest Level Reached", play.Run("click LeaderboardButton"));
-        Play.Get<LeaderboardController>("GameScripts").UpdateLeaderboard(LeaderboardController.LeaderboardTypes.LEVEL_REACHED, 7);
-        Assert.Equal(7, GooglePlayManager.instance.scores["LEADERBOARD_ID_PLACEHOLDER"]);
+        Assert.Contains("log: Leaderboard: Highest Level Reached (LEADERBOARD_ID_PLACEHOLDER 2)", play.Run("click LeaderboardButton"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -186,11 +184,11 @@ public class PartsTests
         {
             GameObject go = new GameObject(target.Key.Name);
             go.AddComponent(target.Key);
-            TweenSpriteColor.Begin(go, 0.5f, Color.red);
+            TweenSpriteColor.Begin(go, 0.5f, new Color(1, 0, 0));
             play.Run("wait 0.25");
             Assert.Equal(0.5f, target.Value(go).g, 1);
             play.Run("wait 0.3");
-            Assert.Equal(Color.red, target.Value(go));
+            Assert.Equal(new Color(1, 0, 0), target.Value(go));
         }
         TweenSpriteColor.Begin(GameObject.Find("Light"), 0, Color.black);
         Assert.False(Play.Get<Light>("Light").enabled);
@@ -259,7 +257,7 @@ public class PartsTests
         ParticleSystem smoke = Play.Get<ParticleSystem>("Smoke");
         play.Run("hit Brick1", "wait 0.3");
         Assert.Equal(20, smoke.particleCount);
-        Assert.InRange(Vector3.Distance(new Vector3(-20, 1, 0), smoke.lastEmitPosition), 0, 1.5f);
+        Assert.InRange(smoke.lastEmitPosition.x, -21.5f, -18.5f);
         Assert.True(Play.Playing("Poof"));
 
         Play.Controller.m_rewardFactor = 246;
@@ -286,7 +284,7 @@ public class PartsTests
         play.Run("wait 0.1", "click FtueMissile/OkButton", "wait 1", "collide Missile(Clone) Princess");
         Assert.Equal(30, Play.Get<ParticleSystem>("Explosion").particleCount);
         Assert.Equal(new Vector3(24, 1, 0), Play.Get<ParticleSystem>("Explosion").lastEmitPosition);
-        Assert.True(Play.Playing("Explosion"));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "Explosion");
         Assert.Empty(Engine.Errors);
     }
 

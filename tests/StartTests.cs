@@ -7,14 +7,14 @@ public class StartTests
     public void FirstStartPlaysTheIntroPausedThenSetsUpLevelOne()
     {
         Play play = new Play();
-        Assert.True(PlayerPrefs.HasKey("SaveState_Default"));
+        Assert.NotEqual("", PlayerPrefs.GetString("SaveState_Default"));
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Play.Playing("Cinematic_Wedding"));
         play.Run("wait 3.5");
         Assert.True(Play.Active("Cinematic/Frame2"));
         Assert.False(Play.Active("Cinematic/Frame1"));
 
-        play.Run("click Cinematic");
+        play.Run("click IncreaseDifficultyButton", "click Cinematic");
         Assert.True(Play.Active("Cinematic"));
         play.Run("click Cinematic");
         Assert.False(Play.Active("Cinematic"));

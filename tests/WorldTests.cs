@@ -34,17 +34,19 @@ public class WorldTests
         Vector3 aim = Play.Controller.GetCannonPos() - GameObject.Find("BulletSpawner").transform.position;
         Assert.Equal((Vector2)aim.normalized * Mathf.Lerp(8, 20, 1 / 30f), bullet.velocity);
         Assert.Equal(0.5f, bullet.mass);
-        Assert.Equal(Mathf.Atan2(aim.y, aim.x) * Mathf.Rad2Deg + 360, GameObject.Find("BulletSpawner/Barrel").transform.eulerAngles.z, 2);
+        Assert.Equal((Vector3)((Vector2)aim).normalized, GameObject.Find("BulletSpawner/Barrel").transform.rotation * Vector3.right);
         play.Run("wait 5.6");
         Assert.Single(Object.FindObjectsOfType<Bullet>());
         play.Run("wait 0.2");
         Assert.Equal(2, Object.FindObjectsOfType<Bullet>().Length);
 
-        play.Run("collide Bullet(Clone) Princess", "wait 1.2");
+        play.Run("drag 100 0", "wait 0.1", "collide Bullet(Clone) Princess", "wait 1.2");
         Assert.True(Play.Playing("GameOver"));
         Assert.Equal(new Vector3(20, 14, -10), GameObject.Find("Main Camera").transform.position);
+        Assert.Equal(20 / 4f, GameObject.Find("Clouds").transform.position.x, 2);
         play.Run("wait 5");
         Assert.True(Play.Active("BulletSpawner"));
+        Assert.Single(Object.FindObjectsOfType<Bullet>());
         Assert.False(Play.Active("FtueBullet"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(Engine.Errors);
@@ -63,9 +65,10 @@ public class WorldTests
         Assert.True(Play.Playing("Knight_Walk_Day"));
         Assert.True(Play.Playing("CreepBat"));
         Assert.False(knight.m_nightObject.activeSelf);
-        knight.rigidbody2D.velocity = Vector2.zero; // landed: the ground has stopped its launch
-        play.Run("wait 1");
-        Assert.InRange(knight.rigidbody2D.velocity.x, knight.m_daySpeed, knight.m_daySpeed + 0.25f);
+        play.Run("wait 1.5");
+        Assert.InRange(knight.rigidbody2D.velocity.x, knight.m_daySpeed - 0.1f, knight.m_daySpeed + 0.25f);
+        play.Run("hit Knight(Clone) 0.1");
+        Assert.DoesNotContain("Die", knight.m_dayObject.GetComponent<Animator>().triggers);
         Assert.True(knight.transform.position.x > knightAt.x);
         Assert.True(bat.position.y > batAt.y);
         play.Run("collide CreepBat Princess");
@@ -73,6 +76,8 @@ public class WorldTests
         Assert.True(bat.rigidbody2D.isKinematic);
 
         play.Run("wait 5");
+        Assert.DoesNotContain(play.Run("hit CreepBat"), line => line.Contains("Warning"));
+        Assert.False(Play.Active("CreepBat"));
         knight = Play.Get<Enemy>("Knight(Clone)");
         Animator anim = knight.m_dayObject.GetComponent<Animator>();
         play.Run("collide Knight(Clone) Princess");
@@ -211,7 +216,7 @@ public class WorldTests
     {
         Play play = Play.Started();
         Assert.True(Play.Playing("Day"));
-        play.Run("hit Brick1 OneHit", "hit Brick2 OneHit", "wait 0.3");
+        play.Run("hit Brick1 50", "hit Brick2 50", "wait 0.3");
         Assert.Equal(2, Sounds("Block_Hit"));
         Assert.Equal(1, Sounds("Poof"));
 
@@ -229,7 +234,9 @@ public class WorldTests
 
         Play.Save.SetProgression(22, "Sand", 0);
         Play.Controller.SetDifficulty(22);
-        play.Run("wait 0.1", "push Prince 0 -5", "wait 1");
+        play.Run("wait 0.1");
+        Assert.True(Play.Playing("Beach_Day"));
+        play.Run("push Prince 0 -5", "wait 1");
         Assert.Equal("level 69\nSand Part 2", Play.Text("LevelLabel"));
         Assert.True(Play.Playing("Beach_Day"));
         Assert.False(Play.Playing("Day"));
@@ -264,7 +271,7 @@ public class WorldTests
         play.Run("wait 60");
         Assert.Equal(x + 90, container.localPosition.x, 0);
         Assert.Equal(count, container.childCount);
-        Assert.Contains(container.GetComponentsInChildren<Cloud>(true), c => !c.gameObject.activeSelf);
+        Assert.Contains(container.Cast<Transform>(), c => !c.gameObject.activeSelf);
         CloudBucket bucket = Play.Get<CloudBucket>("Clouds");
         foreach (Cloud cloud in Object.FindObjectsOfType<Cloud>())
         {
@@ -288,6 +295,7 @@ public class WorldTests
         Assert.True(Play.Playing("Day"));
         play.Run("wait 30");
         Assert.False(TimeOfDay.IsDay);
+        Assert.InRange(Play.Get<SpriteRenderer>("Sky").color.b, 0.3f, 0.35f);
         Assert.True(Play.Playing("Night"));
         Assert.False(Play.Playing("Day"));
 

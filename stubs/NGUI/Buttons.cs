@@ -4,10 +4,9 @@ using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
+	public enum State { Normal, Hover, Disabled }
 
 	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
-	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
 	public Color disabledColor = Color.grey;
 	[SerializeField] Color m_defaultColor = Color.white;
 	[SerializeField] bool m_init;
@@ -41,7 +40,6 @@ public class UIButtonColor : MonoBehaviour
 		UIWidget widget = GetComponent<UIWidget>();
 		if (widget == null) return;
 		if (m_state == State.Hover) widget.color = hover;
-		else if (m_state == State.Pressed) widget.color = pressed;
 		else if (m_state == State.Disabled) widget.color = disabledColor;
 		else widget.color = m_defaultColor;
 	}
@@ -49,8 +47,6 @@ public class UIButtonColor : MonoBehaviour
 
 public class UIButton : UIButtonColor
 {
-	public static UIButton current;
-
 	public string normalSprite;
 	public string hoverSprite;
 	public string pressedSprite;
@@ -72,9 +68,7 @@ public class UIButton : UIButtonColor
 	public void OnClick()
 	{
 		if (!m_isEnabled) return;
-		current = this;
 		EventDelegate.Execute(onClick);
-		current = null;
 	}
 }
 

@@ -9,7 +9,7 @@ public static class GA
 
 public static class GA_Submit
 {
-    public enum CategoryType { GA_User, GA_Event, GA_Log, GA_Purchase, GA_Error }
+    public enum CategoryType { GA_User }
 }
 
 public static class GA_Queue

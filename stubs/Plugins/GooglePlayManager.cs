@@ -1,4 +1,4 @@
-// Stands in for the Google Play games plug-in's leaderboards: keeps the best score per board.
+// Stands in for the Google Play games plug-in's leaderboards: keeps the best score per board and logs them when a board is shown.
 using System.Collections.Generic;
 
 public class GooglePlayManager
@@ -6,7 +6,6 @@ public class GooglePlayManager
     public static readonly GooglePlayManager instance = new GooglePlayManager();
 
     public Dictionary<string, long> scores = new Dictionary<string, long>();
-    public string shownLeaderBoard;
 
     public void submitScore(string leaderboardId, long score)
     {
@@ -19,7 +18,9 @@ public class GooglePlayManager
 
     public void showLeaderBoard(string name)
     {
-        shownLeaderBoard = name;
-        UnityEngine.Debug.Log("Leaderboard: " + name);
+        List<string> held = new List<string>();
+        foreach (KeyValuePair<string, long> pair in scores)
+            held.Add(pair.Key + " " + pair.Value);
+        UnityEngine.Debug.Log("Leaderboard: " + name + " (" + string.Join(", ", held) + ")");
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for the web portal's high-score call: keeps the best value per name.
+// Stands in for the web portal's high-score call: keeps and logs the best value per name.
 using System.Collections.Generic;
 
 public static class WebAPI
@@ -11,6 +11,9 @@ public static class WebAPI
     {
         double best;
         if (!s_highScores.TryGetValue(name, out best) || value > best)
+        {
             s_highScores[name] = value;
+            UnityEngine.Debug.Log("High score " + name + ": " + value);
+        }
     }
 }

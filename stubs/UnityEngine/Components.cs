@@ -6,12 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D
-    {
-        Force,
-        Impulse
-    }
-
     public static class Physics2D
     {
         public static Vector2 gravity = new Vector2(0f, -9.81f);
@@ -20,19 +14,18 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float angularVelocity;
         public float mass = 1f;
-        public float gravityScale = 1f;
+        public float drag;
         public bool isKinematic;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        public void AddForce(Vector2 force)
         {
-            velocity += force / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
+            velocity += force / mass * Time.fixedDeltaTime;
         }
 
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
+        public void AddForceAtPosition(Vector2 force, Vector2 position)
         {
-            AddForce(force, mode);
+            AddForce(force);
         }
     }
 
@@ -44,12 +37,10 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 center;
-        public Vector2 size = new Vector2(1, 1);
     }
 
     public class Collider : Component
     {
-        public bool isTrigger;
     }
 
     public struct ContactPoint2D
@@ -76,10 +67,6 @@ namespace UnityEngine
             this.contacts = contacts;
             this.relativeVelocity = relativeVelocity;
         }
-
-        public Transform transform { get { return gameObject.transform; } }
-        public Rigidbody2D rigidbody { get { return gameObject.rigidbody2D; } }
-        public Collider2D collider { get { return gameObject.collider2D; } }
     }
 
     public class AudioClip : Object
@@ -97,9 +84,7 @@ namespace UnityEngine
 
     public enum AudioRolloffMode
     {
-        Logarithmic,
-        Linear,
-        Custom
+        Linear
     }
 
     public static class AudioListener
@@ -162,10 +147,12 @@ namespace UnityEngine
         }
     }
 
-    // Keeps its bools and triggers; the state is whatever the host sets, as no clips run here.
+    // Keeps its bools and triggers; no clips run here, so a trigger moves the state at once to the
+    // state it leads to in the controller (asset data the scene gives).
     public class Animator : Behaviour
     {
         public string state = "";
+        public Dictionary<string, string> transitions = new Dictionary<string, string>();
         [NonSerialized] public HashSet<string> triggers = new HashSet<string>();
         Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
 
@@ -183,6 +170,11 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             triggers.Add(name);
+            string next;
+            if (transitions.TryGetValue(name, out next))
+            {
+                state = next;
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -218,13 +210,11 @@ namespace UnityEngine
     public class Renderer : Behaviour
     {
         public string sortingLayerName = "Default";
-        public int sortingOrder;
         Material m_material;
 
         public Material material
         {
             get { return m_material ?? (m_material = new Material()); }
-            set { m_material = value; }
         }
     }
 
@@ -252,7 +242,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
     }

@@ -173,6 +173,7 @@ namespace UnityEngine
                 {
                     if (!body.isKinematic)
                     {
+                        body.velocity *= 1f / (1f + Time.fixedDeltaTime * body.drag);
                         body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
                     }
                 }
@@ -194,11 +195,13 @@ namespace UnityEngine
                     s_destroyQueue.Add(d.Value);
                 }
             }
-            foreach (Object obj in s_destroyQueue.ToArray())
+            // Objects destroyed from an OnDestroy go in the same frame.
+            while (s_destroyQueue.Count > 0)
             {
+                Object obj = s_destroyQueue[0];
+                s_destroyQueue.RemoveAt(0);
                 DestroyNow(obj);
             }
-            s_destroyQueue.Clear();
             s_objects.RemoveAll(go => go.m_destroyed);
             Input.EndFrame();
             if (s_loadPending)
@@ -640,22 +643,19 @@ namespace UnityEngine
             Debug.LogError(e.GetType().Name + ": " + e.Message);
         }
 
-        internal static bool Send(GameObject go, string method, object value)
+        internal static void Send(GameObject go, string method, object value)
         {
             if (!go.activeInHierarchy)
             {
-                return false;
+                return;
             }
-            bool received = false;
             foreach (Component c in go.m_components.ToArray())
             {
-                if (c is MonoBehaviour && !c.m_destroyed && FindMethod(c.GetType(), method) != null)
+                if (c is MonoBehaviour && !c.m_destroyed)
                 {
-                    received = true;
                     Call(c, method, value);
                 }
             }
-            return received;
         }
 
         //

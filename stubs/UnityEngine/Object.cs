@@ -42,11 +42,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static Object Instantiate(Object original)
         {
             return Engine.Instantiate(original);
@@ -113,7 +108,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_active; } }
 
         public bool activeInHierarchy
@@ -185,63 +179,51 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
+        public T[] GetComponentsInChildren<T>() where T : class
         {
             List<T> list = new List<T>();
-            CollectInChildren(list, includeInactive);
+            CollectInChildren(list);
             return list.ToArray();
         }
 
-        void CollectInChildren<T>(List<T> list, bool includeInactive) where T : class
+        void CollectInChildren<T>(List<T> list) where T : class
         {
-            if (!includeInactive && !m_active)
+            if (!m_active)
             {
                 return;
             }
             list.AddRange(GetComponents<T>());
             foreach (Transform child in m_transform.m_children)
             {
-                child.gameObject.CollectInChildren(list, includeInactive);
+                child.gameObject.CollectInChildren(list);
             }
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
+            Engine.Send(this, methodName, value);
         }
 
         public void SendMessage(string methodName, SendMessageOptions options)
         {
-            SendMessage(methodName, null, options);
+            Engine.Send(this, methodName, null);
         }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
         {
-            if (!Broadcast(methodName, value) && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        bool Broadcast(string methodName, object value)
-        {
-            bool received = Engine.Send(this, methodName, value);
+            Engine.Send(this, methodName, value);
             foreach (Transform child in m_transform.m_children.ToArray())
             {
-                received |= child.gameObject.Broadcast(methodName, value);
+                child.gameObject.BroadcastMessage(methodName, value, options);
             }
-            return received;
         }
 
         public static GameObject Find(string name)
         {
-            string[] path = name.TrimStart('/').Split('/');
+            string[] path = name.Split('/');
             foreach (GameObject go in Engine.SceneObjects())
             {
-                if (go.activeInHierarchy && go.MatchesPath(path, path.Length - 1, name.StartsWith("/")))
+                if (go.activeInHierarchy && go.MatchesPath(path, path.Length - 1))
                 {
                     return go;
                 }
@@ -249,18 +231,14 @@ namespace UnityEngine
             return null;
         }
 
-        bool MatchesPath(string[] path, int index, bool rooted)
+        bool MatchesPath(string[] path, int index)
         {
             if (name != path[index])
             {
                 return false;
             }
             Transform parent = m_transform.m_parent;
-            if (index == 0)
-            {
-                return !rooted || parent == null;
-            }
-            return parent != null && parent.gameObject.MatchesPath(path, index - 1, rooted);
+            return index == 0 || parent != null && parent.gameObject.MatchesPath(path, index - 1);
         }
 
         public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
@@ -280,28 +258,15 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
-        public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+        public override string name { get { return m_gameObject.name; } }
+        public string tag { get { return m_gameObject.tag; } }
 
         public T GetComponent<T>() where T : class { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() where T : class { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : class { return m_gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_gameObject.BroadcastMessage(methodName, value, options);
-        }
+        public T[] GetComponentsInChildren<T>() where T : class { return m_gameObject.GetComponentsInChildren<T>(); }
 
         public Rigidbody2D rigidbody2D { get { return m_gameObject.rigidbody2D; } }
         public Collider2D collider2D { get { return m_gameObject.collider2D; } }
-        public AudioSource audio { get { return m_gameObject.audio; } }
         public Camera camera { get { return m_gameObject.camera; } }
         public Renderer renderer { get { return m_gameObject.renderer; } }
         public Light light { get { return m_gameObject.light; } }
@@ -354,12 +319,6 @@ namespace UnityEngine
         }
     }
 
-    public enum Space
-    {
-        World,
-        Self
-    }
-
     public class Transform : Component, IEnumerable
     {
         [SerializeField] Vector3 m_localPosition;
@@ -369,9 +328,8 @@ namespace UnityEngine
         internal List<Transform> m_children = new List<Transform>();
 
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+        public Quaternion localRotation { set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-        public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
         public Transform parent
         {
@@ -419,7 +377,7 @@ namespace UnityEngine
             set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale
         {
@@ -432,11 +390,6 @@ namespace UnityEngine
             return m_parent == null ? local : m_parent.TransformPoint(local);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 local = m_parent == null ? point : m_parent.InverseTransformPoint(point);
@@ -444,14 +397,9 @@ namespace UnityEngine
             return new Vector3(Divide(p.x, m_localScale.x), Divide(p.y, m_localScale.y), Divide(p.z, m_localScale.z));
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+        public void Translate(float x, float y, float z)
         {
-            position += relativeTo == Space.Self ? rotation * translation : translation;
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
+            position += rotation * new Vector3(x, y, z);
         }
 
         public int childCount { get { return m_children.Count; } }

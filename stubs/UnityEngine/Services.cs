@@ -23,7 +23,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return s_realTime; } }
         public static float deltaTime { get { return s_inFixed ? fixedDeltaTime : s_deltaTime; } }
         public static float unscaledDeltaTime { get { return Engine.FRAME_TIME; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
 
         internal static void Reset()
         {
@@ -63,26 +62,18 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Space,
         Escape,
         Menu,
-        Return,
-        Alpha0,
         Alpha1,
         Alpha2,
         Alpha3,
-        Alpha4,
-        Alpha5
+        Alpha4
     }
 
     public enum TouchPhase
     {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Moved
     }
 
     public struct Touch
@@ -258,11 +249,6 @@ namespace UnityEngine
         {
             Values.Remove(key);
             Write();
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
         }
     }
 
