@@ -390,7 +390,7 @@ public class AudioController : MonoBehaviour
 
     } while (Time.realtimeSinceStartup < endTime);
 
-    if (endVolume < 0.01f)
+    if (endVolume < 0.01f && !(m_currentMusic != null && m_musicMap.ContainsKey(m_currentMusic) && m_musicMap[m_currentMusic] == source))
       source.Pause();
   }
 	

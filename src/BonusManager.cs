@@ -82,6 +82,7 @@ public class BonusManager : MonoBehaviour {
                 if (!m_bonusTypes.ContainsKey(bonus.Key))
                 {
                     Debug.Log("warning: Bonus manager is can't find settings for " + bonus.Key);
+                    continue;
                 }
                 IncomeBonus settings = m_bonusTypes[bonus.Key];
                 if (bonus.Value >= playTime || settings.duration < 0)

@@ -114,10 +114,10 @@ public class CameraDrag : MonoBehaviour
 		if(camSize < m_minSize) {
 			camSize = m_minSize;
 		}
-		if(nextPos.x - camSize < m_xMin) {
-			nextPos.x = m_xMin + camSize;
-		} else if(nextPos.x + camSize > m_xMax) {
-			nextPos.x = m_xMax - camSize;
+		if(nextPos.x - camSize * camera.aspect < m_xMin) {
+			nextPos.x = m_xMin + camSize * camera.aspect;
+		} else if(nextPos.x + camSize * camera.aspect > m_xMax) {
+			nextPos.x = m_xMax - camSize * camera.aspect;
 		}
 		if(nextPos.y - camSize < m_yMin) {
 			nextPos.y = m_yMin + camSize;

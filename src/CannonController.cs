@@ -24,7 +24,7 @@ public class CannonController : MonoBehaviour {
 	
 	public void SwitchCannon(string newCannon) {
 		
-		if(m_cannon == null || newCannon != m_cannon.name) {
+		if(m_cannon == null || newCannon != m_cannon.m_name) {
 			GameSettings.CannonSettings set = m_settings.GetCannon(newCannon);
 			if(set == null) {
 				Debug.Log("could not find cannon with name " + newCannon + ".  reverting to default");

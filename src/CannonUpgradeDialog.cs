@@ -46,6 +46,9 @@ public class CannonUpgradeDialog : MonoBehaviour {
 		
 		GenericPopup.OnPopupClosed += OnPopupClose;
 	}
+	private void OnDestroy() {
+		GenericPopup.OnPopupClosed -= OnPopupClose;
+	}
 	private void Start() {
 		m_rateSlider = GameObject.Find("RateSlider").GetComponent<UIProgressBar>();
 		m_speedSlider = GameObject.Find("SpeedSlider").GetComponent<UIProgressBar>();;

@@ -105,7 +105,7 @@ public class CloudBucket : MonoBehaviour {
     {
         // Clouds are compared in container-local x, so m_xEnd is shifted by how far the container
         // has moved.
-        float boundPos = m_xEnd - m_cloudContainer.position.x;
+        float boundPos = m_xEnd - m_cloudContainer.localPosition.x;
         foreach (Cloud cloud in m_clouds)
         {
             // The activeSelf check keeps a parked cloud from being queued twice.

@@ -99,6 +99,13 @@ public class GameController : MonoBehaviour
         TimeOfDay.OnNightFall += OnNightFall;
     }
 
+    void OnDestroy()
+    {
+        VungleController.OnAdvertEnd -= OnAdComplete;
+        TimeOfDay.OnDayBreak -= OnDayBreak;
+        TimeOfDay.OnNightFall -= OnNightFall;
+    }
+
     void OnInitDone()
     {
         ResumeDefaultMusic();

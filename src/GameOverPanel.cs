@@ -77,6 +77,7 @@ public class GameOverPanel : MonoBehaviour {
 
 	public void OnUseRestart()
 	{
+		m_save = Utils.SafeGetComponent<GameSave>("GameScripts");
 		if (m_save.GetProfile().m_restarts > 0) {
 			m_save.GetProfile().m_restarts -= 1;
 			RageController.AddRage(1000);

@@ -18,10 +18,10 @@ public class GameSave : SaveBlob
 
             foreach(var i in m_levels )
             {
-                retVal += "    " + i.Key + " : " + i.Value;
+                retVal += "    " + i.Key + " : " + i.Value + "\n";
             }
 
-            return retVal;
+            return retVal + "  }";
         }
     }
 

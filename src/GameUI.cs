@@ -45,6 +45,7 @@ public class GameUI : MonoBehaviour
 
 	public static bool AIM_ASSIST = true;
 	private System.Action m_chapterCloseCallback;
+	private IEnumerator m_chapterTimer;
 	private System.Action m_challengeStartCallback;
 	public UIButton m_aimAssistButton;
 
@@ -157,13 +158,14 @@ public class GameUI : MonoBehaviour
 
 			m_chapterCloseCallback = onClick;
 			Utils.SafeGetChildComponent<UILabel>(m_chapterPanel.transform, "ChapterLabel").text = text;
-			StartCoroutine(CallAfterRealTime(HideChapterTitle, 3.0f));
+			m_chapterTimer = CallAfterRealTime(HideChapterTitle, 3.0f);
+			StartCoroutine(m_chapterTimer);
 		}
 	}
 
 	public void HideChapterTitle() {
 		if (m_chapterPanel.gameObject.activeSelf) {
-			StopCoroutine("CallAfterRealTime");
+			StopCoroutine(m_chapterTimer);
 			TweenAlpha t = TweenAlpha.Begin(m_chapterPanel.gameObject, 0.25f, 0);
 			t.from = 1;
 			t.ignoreTimeScale = true;
@@ -257,7 +259,7 @@ public class GameUI : MonoBehaviour
 
 	public static UITweener TweenObjectOut(UIWidget obj) {
 		TweenAlpha t = TweenAlpha.Begin(obj.gameObject, 0.25f, 0);
-		t.from = 0;
+		t.from = 1;
 		t.ignoreTimeScale = true;
 		t.method = UITweener.Method.EaseInOut;
 		EventDelegate.Add(t.onFinished, delegate() { obj.gameObject.SetActive(false); }, true);
@@ -276,7 +278,7 @@ public class GameUI : MonoBehaviour
 
 	public static UITweener TweenObjectOut(UIPanel obj) {
 		TweenAlpha t = TweenAlpha.Begin(obj.gameObject, 0.25f, 0);
-		t.from = 0;
+		t.from = 1;
 		t.ignoreTimeScale = true;
 		t.method = UITweener.Method.EaseInOut;
 		EventDelegate.Add(t.onFinished, delegate() { obj.gameObject.SetActive(false); }, true);

@@ -125,22 +125,24 @@ public class GenericPopup : MonoBehaviour
 
     public void Close()
     {
-        if (OnPopupClosed != null)
-        {
-            OnPopupClosed(false);
-            OnPopupClosed = null;
-        }
+        System.Action<bool> onClosed = OnPopupClosed;
+        OnPopupClosed = null;
         StartCoroutine(OnTweenOut());
+        if (onClosed != null)
+        {
+            onClosed(false);
+        }
     }
 
     public void Accept()
     {
-        if (OnPopupClosed != null)
-        {
-            OnPopupClosed(true);
-            OnPopupClosed = null;
-        }
+        System.Action<bool> onClosed = OnPopupClosed;
+        OnPopupClosed = null;
         StartCoroutine(OnTweenOut());
+        if (onClosed != null)
+        {
+            onClosed(true);
+        }
     }
 
     private IEnumerator OnTweenOut()

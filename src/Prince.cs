@@ -53,11 +53,11 @@ public class Prince : MonoBehaviour
 				m_anim.SetBool("Defeated", true);
 
 			} else if (velocitySqr > 1) {
-				m_anim.SetBool("Defeated", false);
+				m_anim.SetBool("Defeated", !m_isLive);
 				m_anim.SetTrigger("Scared");
 			} else {
 				m_timeFlying = 0;
-				m_anim.SetBool("Defeated", false);
+				m_anim.SetBool("Defeated", !m_isLive);
 			}
 		}
 	}

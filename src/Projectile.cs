@@ -58,6 +58,11 @@ public class Projectile : MonoBehaviour
     void OnDisable()
     {
         CancelInvoke();
+        if (m_showingHit)
+        {
+            m_showingHit = false;
+            m_sprite.sprite = m_normalSprite;
+        }
     }
 	
 	void OnCollisionEnter2D(Collision2D col) 

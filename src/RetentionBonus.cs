@@ -93,11 +93,11 @@ public class RetentionBonus : MonoBehaviour
 	private Reward PickReward(int numDaysInRow)
 	{
 		Reward[] list;
-		if (numDaysInRow == 2)
+		if (numDaysInRow == 1)
 		{
 			list = m_day1Rewards;
 		}
-		else if (numDaysInRow == 3)
+		else if (numDaysInRow == 2)
 		{
 			list = m_day2Rewards;
 		}
@@ -136,11 +136,11 @@ public class RetentionBonus : MonoBehaviour
 	{
 		string output = string.Empty;
 		Reward[] list;
-		if (numDaysInRow == 2)
+		if (numDaysInRow == 1)
 		{
 			list = m_day1Rewards;
 		}
-		else if (numDaysInRow == 3)
+		else if (numDaysInRow == 2)
 		{
 			list = m_day2Rewards;
 		}

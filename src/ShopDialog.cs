@@ -66,6 +66,11 @@ public class ShopDialog : MonoBehaviour
     {
 	}
 	
+	private void OnDestroy()
+    {
+		GenericPopup.OnPopupClosed -= OnPopupClosed;
+	}
+	
 	private void OnEnable()
     {
 		Init();
@@ -75,6 +80,7 @@ public class ShopDialog : MonoBehaviour
 	{
 		if (!m_init)
         {
+			m_init = true;
 			gameObject.SetActive(true);
 			
 			GameObject gameScripts = GameObject.Find("GameScripts");			
@@ -83,8 +89,6 @@ public class ShopDialog : MonoBehaviour
 			m_cannon = gameScripts.GetComponent<CannonController>();
 			m_save = gameScripts.GetComponent<GameSave>();
 			m_money = gameScripts.GetComponent<MoneyController>();
-			
-			m_init = true;
 			
 			m_specialsTab.gameObject.SetActive(true);
 			m_cannonsTab.gameObject.SetActive(true);

@@ -120,7 +120,7 @@ public class SpecialAmmoController : MonoBehaviour
     {
         m_currentAmmo = type;
 
-        UIButton button = m_buttons[type];
+        UIButton button = m_buttons.ContainsKey(type) ? m_buttons[type] : null;
         if (button)
         {
             m_curAmmoButton.normalSprite = button.normalSprite;

@@ -57,10 +57,10 @@ public class Track : MonoBehaviour
     
     if (s_save != null)
     {
-      properties["moneyLog2"] = (long)(System.Math.Round(System.Math.Log(s_save.GetProfile().m_currentMoney, 2)));
-      properties["timePlayedLog2"] = (int)(Mathf.RoundToInt(Mathf.Log(s_save.GetPlayTime(), 2)));
+      properties["moneyLog2"] = (long)(System.Math.Round(System.Math.Log(System.Math.Max(1, s_save.GetProfile().m_currentMoney), 2)));
+      properties["timePlayedLog2"] = (int)(Mathf.RoundToInt(Mathf.Log(System.Math.Max(1f, s_save.GetPlayTime()), 2)));
       properties["maxBrick"] = s_save.GetMaxLevelReached();
-      properties["totalMoneyLog2"] = (long)(System.Math.Round(System.Math.Log(s_save.GetProfile().m_totalMoneyEarned, 2)));
+      properties["totalMoneyLog2"] = (long)(System.Math.Round(System.Math.Log(System.Math.Max(1, s_save.GetProfile().m_totalMoneyEarned), 2)));
     }
     
     Amplitude.Instance.logEvent(value, properties);

@@ -243,6 +243,7 @@ public class EconomyTests : System.IDisposable
     public void BonusesScaleEarningsAndPricesAndTimedOnesExpire()
     {
         Play play = Play.Started();
+        Play.Profile.m_bonusEndTimes["Retired Bonus"] = Play.Save.GetPlayTime() + 65;
         Play.Profile.m_bonusEndTimes[BonusManager.VUNGLE_BONUS] = Play.Save.GetPlayTime() + 65;
         play.Run("wait 1.1");
         Assert.Equal("50% Bonus!\n01:04", Play.Text("BonusLabel"));

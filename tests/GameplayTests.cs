@@ -8,7 +8,7 @@ public class GameplayTests
     static Projectile[] Balls() { return UnityEngine.Object.FindObjectsOfType<Projectile>(); }
     static bool Enabled(string path) { return Play.Get<UIButton>(path).isEnabled; }
 
-    // Back after a day: bubble ammo picked with the test seed.
+    // Back after a day: the first day's coins; on the third day in a row bubble ammo, picked with the test seed.
     [Fact]
     public void ReturningAfterADayShowsTheDailyBonusAndPaysItOnClose()
     {
@@ -18,9 +18,16 @@ public class GameplayTests
         play.Restart();
         Assert.Equal("Thanks for returning! You've come back for 1 days in a row. Here's your reward!", Play.Text("DailyBonusPanel/Body"));
         Assert.Equal(" + 5", Play.Text("DailyBonusPanel/AmountLabel"));
-        Assert.Equal("bubble_ammo", Play.Get<UISprite>("DailyBonusPanel/RewardSprite").spriteName);
+        Assert.Equal("coin_large", Play.Get<UISprite>("DailyBonusPanel/RewardSprite").spriteName);
         Assert.Equal(0f, Time.timeScale);
+        play.Run("click DailyBonusPanel/CloseButton", "wait 4");
+        Assert.Equal(5, Play.Profile.m_currentMoney);
 
+        Play.Save.daysRetained = 2;
+        Play.Save.lastPlayDate = DateTime.Now.AddHours(-30).Ticks;
+        Play.Save.Save();
+        play.Restart();
+        Assert.Equal("bubble_ammo", Play.Get<UISprite>("DailyBonusPanel/RewardSprite").spriteName);
         play.Run("click DailyBonusPanel/CloseButton", "wait 4");
         Assert.False(Play.Active("DailyBonusPanel"));
         Assert.Equal("5", Play.Text("BubbleAmmoLabel"));
@@ -28,7 +35,7 @@ public class GameplayTests
         Assert.Empty(Engine.Errors);
         play.Restart();
         Assert.Equal(5, Play.Profile.m_ammo["Bubble"]);
-        Assert.Equal(1, Play.Profile.m_daysRetained);
+        Assert.Equal(3, Play.Profile.m_daysRetained);
     }
 
     [Fact]
@@ -41,9 +48,9 @@ public class GameplayTests
         Play.Save.Save();
         play.Restart();
         Assert.Contains("back for 2 days", Play.Text("DailyBonusPanel/Body"));
-        Assert.Equal(" + 20", Play.Text("DailyBonusPanel/AmountLabel"));
+        Assert.Equal(" + 40", Play.Text("DailyBonusPanel/AmountLabel"));
         play.Run("click DailyBonusPanel/CloseButton");
-        Assert.Equal(20, Play.Profile.m_currentMoney);
+        Assert.Equal(40, Play.Profile.m_currentMoney);
 
         Play.Save.lastPlayDate = DateTime.Now.AddHours(-19).Ticks;
         Play.Save.Save();
@@ -56,7 +63,7 @@ public class GameplayTests
         play.Restart();
         Assert.False(Play.Active("DailyBonusPanel"));
         Assert.Equal(0, Play.Profile.m_daysRetained);
-        Assert.Equal(20, Play.Profile.m_currentMoney);
+        Assert.Equal(40, Play.Profile.m_currentMoney);
     }
 
     [Fact]

@@ -225,6 +225,7 @@ public class PartsTests
     public void LoadLevelShowsTheLoadingPanelAndLoadsTheScene()
     {
         Play play = Play.Started();
+        play.Run("click ShopButton", "click ShopWindow/CloseButton");
         GameObject scripts = GameObject.Find("GameScripts");
         LoadLevel travel = Add<LoadLevel>("Travel", l => l.m_levelName = Engine.SceneName);
         travel.loadLevel();
@@ -232,6 +233,8 @@ public class PartsTests
         play.Run("wait 0.03");
         Assert.False(Play.Active("Travel") || Play.Active("LoadingPanel"));
         Assert.NotSame(scripts, GameObject.Find("GameScripts"));
+        play.Run("wait 0.1", "click AdButton", "click Window/OkButton", "wait 0.3");
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -253,11 +253,11 @@ public class WorldTests
         Assert.Equal(-100 * 16 * 2 * (4 / 3f) / 1024, cam.position.x, 3);
         Assert.Equal(cam.position.x / 4, clouds.position.x, 3);
         play.Run("drag -100000 -100000");
-        Assert.Equal(new Vector3(29, 24, -10), cam.position);
+        Assert.Equal(new Vector3(45 - 16 * 4 / 3f, 24, -10), cam.position);
         play.Run("wheel -1");
         Assert.Equal(21, cam.camera.orthographicSize);
-        Assert.Equal(new Vector3(24, 19, -10), cam.position);
-        Assert.Equal(6, clouds.position.x, 3);
+        Assert.Equal(new Vector3(17, 19, -10), cam.position);
+        Assert.Equal(17 / 4f, clouds.position.x, 3);
         play.Run("click ZoomInButton");
         Assert.Equal(20, cam.camera.orthographicSize);
         play.Run("wheel 1");
@@ -273,6 +273,10 @@ public class WorldTests
         Assert.Equal(count, container.childCount);
         Assert.Contains(container.Cast<Transform>(), c => !c.gameObject.activeSelf);
         CloudBucket bucket = Play.Get<CloudBucket>("Clouds");
+        foreach (Transform parked in container)
+        {
+            Assert.True(parked.gameObject.activeSelf || parked.position.x - clouds.position.x > bucket.m_xEnd);
+        }
         foreach (Cloud cloud in Object.FindObjectsOfType<Cloud>())
         {
             Assert.InRange(cloud.transform.position.x - clouds.position.x, -60, 60);

@@ -36,7 +36,6 @@ namespace UnityEngine
         {
             public MonoBehaviour m_owner;
             public IEnumerator m_routine;
-            public string m_name;
             public object m_wait;
             public int m_frame;
             public float m_resumeTime;
@@ -661,7 +660,7 @@ namespace UnityEngine
         //
         // Coroutines and Invoke
         //
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -675,7 +674,6 @@ namespace UnityEngine
             CoroutineState state = new CoroutineState();
             state.m_owner = owner;
             state.m_routine = routine;
-            state.m_name = name ?? RoutineName(routine);
             state.m_handle = new Coroutine();
             Step(state);
             if (!state.m_handle.m_done && owner.gameObject.activeInHierarchy)
@@ -683,13 +681,6 @@ namespace UnityEngine
                 s_coroutines.Add(state);
             }
             return state.m_handle;
-        }
-
-        static string RoutineName(IEnumerator routine)
-        {
-            string typeName = routine.GetType().Name;
-            int end = typeName.IndexOf('>');
-            return typeName.StartsWith("<") && end > 0 ? typeName.Substring(1, end - 1) : typeName;
         }
 
         static void Step(CoroutineState state)
@@ -755,9 +746,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, string name)
+        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
         {
-            s_coroutines.RemoveAll(r => ReferenceEquals(r.m_owner, owner) && (name == null || r.m_name == name));
+            s_coroutines.RemoveAll(r => ReferenceEquals(r.m_owner, owner) && (routine == null || r.m_routine == routine));
         }
 
         internal static void Invoke(MonoBehaviour owner, string method, float time)

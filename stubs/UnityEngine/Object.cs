@@ -250,18 +250,33 @@ namespace UnityEngine
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Component : Object
     {
         internal GameObject m_gameObject;
         internal bool m_awoken;
         internal bool m_started;
 
-        public GameObject gameObject { get { return m_gameObject; } }
+        public GameObject gameObject { get { return Live().m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
         public override string name { get { return m_gameObject.name; } }
         public string tag { get { return m_gameObject.tag; } }
 
-        public T GetComponent<T>() where T : class { return m_gameObject.GetComponent<T>(); }
+        public T GetComponent<T>() where T : class { return Live().m_gameObject.GetComponent<T>(); }
+
+        // As in Unity, a destroyed component's engine members throw.
+        Component Live()
+        {
+            if (m_destroyed)
+            {
+                throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+            }
+            return this;
+        }
         public T GetComponentInChildren<T>() where T : class { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return m_gameObject.GetComponentsInChildren<T>(); }
 
@@ -295,12 +310,12 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Engine.StartCoroutine(this, routine, null);
+            return Engine.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(string methodName)
+        public void StopCoroutine(IEnumerator routine)
         {
-            Engine.StopCoroutines(this, methodName);
+            Engine.StopCoroutines(this, routine);
         }
 
         public void StopAllCoroutines()
