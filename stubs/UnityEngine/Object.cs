@@ -267,6 +267,15 @@ namespace UnityEngine
         public string tag { get { return m_gameObject.tag; } }
 
         public T GetComponent<T>() where T : class { return Live().m_gameObject.GetComponent<T>(); }
+        public T GetComponentInChildren<T>() where T : class { return m_gameObject.GetComponentInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>() where T : class { return m_gameObject.GetComponentsInChildren<T>(); }
+
+        public Rigidbody2D rigidbody2D { get { return m_gameObject.rigidbody2D; } }
+        public Collider2D collider2D { get { return m_gameObject.collider2D; } }
+        public Camera camera { get { return m_gameObject.camera; } }
+        public Renderer renderer { get { return m_gameObject.renderer; } }
+        public Light light { get { return m_gameObject.light; } }
+        public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
 
         // As in Unity, a destroyed component's engine members throw.
         Component Live()
@@ -277,15 +286,6 @@ namespace UnityEngine
             }
             return this;
         }
-        public T GetComponentInChildren<T>() where T : class { return m_gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() where T : class { return m_gameObject.GetComponentsInChildren<T>(); }
-
-        public Rigidbody2D rigidbody2D { get { return m_gameObject.rigidbody2D; } }
-        public Collider2D collider2D { get { return m_gameObject.collider2D; } }
-        public Camera camera { get { return m_gameObject.camera; } }
-        public Renderer renderer { get { return m_gameObject.renderer; } }
-        public Light light { get { return m_gameObject.light; } }
-        public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
     }
 
     public class Behaviour : Component
