@@ -37,9 +37,9 @@ public class BaseCannon : UpgradeSpawner
 
     protected override bool UpdateProperty(string name)
     {
-        UpgradeSpawner.UpgradeSettings d = m_settingsDictionary[name];
-        bool e_handled = true;
-        int num1 = GetUpgradeLevel(name);
+        UpgradeSpawner.UpgradeSettings upgrade = m_settingsDictionary[name];
+        bool updated = true;
+        int level = GetUpgradeLevel(name);
         switch (name)
         {
             case PROP_RATE:
@@ -51,8 +51,8 @@ public class BaseCannon : UpgradeSpawner
                 if (!m_wavesOfWrathActive)
                 {
                     m_spawnMass = GetUpgradeValue(PROP_SIZE);
-                    float num = Mathf.Lerp(m_minScale, m_maxScale, 1f * num1 / d.maxLevel);
-                    m_spawnScale.Set(num, num, num);
+                    float scale = Mathf.Lerp(m_minScale, m_maxScale, 1f * level / upgrade.maxLevel);
+                    m_spawnScale.Set(scale, scale, scale);
                 } break;
             case PROP_SPEED:
                 if (!m_wavesOfWrathActive)
@@ -65,24 +65,24 @@ public class BaseCannon : UpgradeSpawner
                 s_bonusManager.AddBonus(BonusManager.CANNON_BONUS);
                 break;
             default:
-                e_handled = base.UpdateProperty(name);
+                updated = base.UpdateProperty(name);
                 break;
         }
-        return e_handled;
+        return updated;
     }
 
     public float GetSliderLevel(string name)
     {
-        UpgradeSpawner.UpgradeSettings d = m_settingsDictionary[name];
-        return 1f * GetUpgradeLevel(name) / d.maxLevel;
+        UpgradeSpawner.UpgradeSettings upgrade = m_settingsDictionary[name];
+        return 1f * GetUpgradeLevel(name) / upgrade.maxLevel;
     }
     public int GetUpgradeCost(string name)
     {
-        UpgradeSpawner.UpgradeSettings d = m_settingsDictionary[name];
-        int num1 = GetUpgradeLevel(name);
-        if (num1 < d.maxLevel)
+        UpgradeSpawner.UpgradeSettings upgrade = m_settingsDictionary[name];
+        int level = GetUpgradeLevel(name);
+        if (level < upgrade.maxLevel)
         {
-            return CalcCost(d, num1);
+            return CalcCost(upgrade, level);
         }
         return -1;
     }
@@ -91,13 +91,13 @@ public class BaseCannon : UpgradeSpawner
     {
         foreach (Transform transform in m_spawnTransforms)
         {
-            GameObject obj2 = (GameObject)Instantiate(prefab);
-            Spawn(obj2, transform, true);
+            GameObject ball = (GameObject)Instantiate(prefab);
+            Spawn(ball, transform, true);
 
             // Hack
-            if (obj2.transform.localScale.x < 0.5f)
+            if (ball.transform.localScale.x < 0.5f)
             {
-                obj2.transform.localScale = Vector3.one * 0.5f;
+                ball.transform.localScale = Vector3.one * 0.5f;
             }
         }		
     }
@@ -111,8 +111,8 @@ public class BaseCannon : UpgradeSpawner
 
     protected void IncreaseProp(string name)
     {
-        int num1 = GetUpgradeLevel(name) + 1;
-        if (m_settingsDictionary[name].maxLevel >= num1)
+        int level = GetUpgradeLevel(name) + 1;
+        if (m_settingsDictionary[name].maxLevel >= level)
         {
             UpgradeProperty(name);
         }

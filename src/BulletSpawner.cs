@@ -48,10 +48,10 @@ public class BulletSpawner : UpgradeSpawner
 
     protected override bool UpdateProperty(string name)
     {
-        UpgradeSpawner.UpgradeSettings d = m_settingsDictionary[name];
-        bool e_handled = true;
-        int num1 = GetUpgradeLevel(name);
-        switch (d.name)
+        UpgradeSpawner.UpgradeSettings upgrade = m_settingsDictionary[name];
+        bool updated = true;
+        int level = GetUpgradeLevel(name);
+        switch (upgrade.name)
         {
             case "rate":
                 m_spawnFrequency = GetUpgradeValue(name);
@@ -61,10 +61,10 @@ public class BulletSpawner : UpgradeSpawner
                 UpdateVelocity();
                 break;
             default:
-                e_handled = base.UpdateProperty(name);
+                updated = base.UpdateProperty(name);
                 break;
         }
-        return e_handled;
+        return updated;
     }
     void Update()
     {   
@@ -84,6 +84,6 @@ public class BulletSpawner : UpgradeSpawner
 
         SetUpgradeLevel("rate", m_difficulty);
         SetUpgradeLevel("speed", m_difficulty);
-        m_spawnMass = ((float)m_difficulty + 1f) / 4f;
+        m_spawnMass = (m_difficulty + 1f) / 4f;
     }    
 }
