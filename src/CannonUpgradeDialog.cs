@@ -36,9 +36,7 @@ public class CannonUpgradeDialog : MonoBehaviour {
 	private GameSave m_save;
 	
 	private void Awake() {
-		GameObject go = null;
-		
-		go = GameObject.Find("GameScripts");
+		GameObject go = GameObject.Find("GameScripts");
 		
 		m_cannonController = go.GetComponent<CannonController>();
 		
@@ -51,19 +49,19 @@ public class CannonUpgradeDialog : MonoBehaviour {
 	}
 	private void Start() {
 		m_rateSlider = GameObject.Find("RateSlider").GetComponent<UIProgressBar>();
-		m_speedSlider = GameObject.Find("SpeedSlider").GetComponent<UIProgressBar>();;
-		m_sizeSlider = GameObject.Find("SizeSlider").GetComponent<UIProgressBar>();;
-		m_incomeSlider = GameObject.Find("IncomeSlider").GetComponent<UIProgressBar>();;
+		m_speedSlider = GameObject.Find("SpeedSlider").GetComponent<UIProgressBar>();
+		m_sizeSlider = GameObject.Find("SizeSlider").GetComponent<UIProgressBar>();
+		m_incomeSlider = GameObject.Find("IncomeSlider").GetComponent<UIProgressBar>();
 		
-		m_rateLabel = GameObject.Find("RateLabel").GetComponent<UILabel>();;
-		m_speedLabel = GameObject.Find("SpeedLabel").GetComponent<UILabel>();;
-		m_sizeLabel = GameObject.Find("SizeLabel").GetComponent<UILabel>();;
-		m_incomeLabel = GameObject.Find("IncomeLabel").GetComponent<UILabel>();;
+		m_rateLabel = GameObject.Find("RateLabel").GetComponent<UILabel>();
+		m_speedLabel = GameObject.Find("SpeedLabel").GetComponent<UILabel>();
+		m_sizeLabel = GameObject.Find("SizeLabel").GetComponent<UILabel>();
+		m_incomeLabel = GameObject.Find("IncomeLabel").GetComponent<UILabel>();
 		
-		m_rateButton = GameObject.Find("RateButton").GetComponent<UIButton>();;
-		m_speedButton = GameObject.Find("SpeedButton").GetComponent<UIButton>();;
-		m_sizeButton = GameObject.Find("SizeButton").GetComponent<UIButton>();;
-		m_incomeButton = GameObject.Find("IncomeButton").GetComponent<UIButton>();;
+		m_rateButton = GameObject.Find("RateButton").GetComponent<UIButton>();
+		m_speedButton = GameObject.Find("SpeedButton").GetComponent<UIButton>();
+		m_sizeButton = GameObject.Find("SizeButton").GetComponent<UIButton>();
+		m_incomeButton = GameObject.Find("IncomeButton").GetComponent<UIButton>();
 		
 		UIEventListener.Get(m_rateButton.gameObject).onClick += IncreaseRate;
 		UIEventListener.Get(m_speedButton.gameObject).onClick += IncreaseSpeed;

@@ -35,11 +35,11 @@ public class CoinSpawner : Spawner {
     {
         // Example: 237 gives 2 gold, leaving 37, which gives 3 silver and then 7 copper; a
         // negative value gives no positive counts, so no coins appear.
-        int gold = (int)Mathf.Floor((float)(value / GOLD_VALUE));
+        int gold = (int)Mathf.Floor(value / GOLD_VALUE);
         value = value - (gold * GOLD_VALUE);
-        int silver = (int)Mathf.Floor((float)(value / SILVER_VALUE));
+        int silver = (int)Mathf.Floor(value / SILVER_VALUE);
         value = value - (silver * SILVER_VALUE);
-        int copper = (int)Mathf.Floor((float)(value / COPPER_VALUE));
+        int copper = (int)Mathf.Floor(value / COPPER_VALUE);
         value = value - (copper * COPPER_VALUE);
 
         // Higher coins are used first, so value past the cap is left out of the burst; for

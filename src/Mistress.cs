@@ -27,7 +27,7 @@ public class Mistress : MonoBehaviour
         m_anim = gameObject.GetComponent<Animator>();
         m_col = collider2D as BoxCollider2D;
 
-        Brick brick = GetComponent<Brick>() as Brick;
+        Brick brick = GetComponent<Brick>();
         if ( brick != null ) {
             brick.m_destructible = false;
             brick.m_useTexture = false;

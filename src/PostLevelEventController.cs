@@ -17,10 +17,10 @@ public class PostLevelEventController:MonoBehaviour
     public void LoadData(GameSave save)
     {
         m_save = save;		
-        m_vungle = (VungleController)GetComponent<VungleController>();
-        m_bonus = (BonusManager)GetComponent<BonusManager>();		
-        m_settings = (GameSettings)GetComponent<GameSettings>();		
-        m_ui = (GameUI)GetComponent<GameUI>();
+        m_vungle = GetComponent<VungleController>();
+        m_bonus = GetComponent<BonusManager>();		
+        m_settings = GetComponent<GameSettings>();		
+        m_ui = GetComponent<GameUI>();
     }
 	
 	public void OnBeatLevel(int brickType, int castle)

@@ -58,7 +58,7 @@ public class Track : MonoBehaviour
     if (s_save != null)
     {
       properties["moneyLog2"] = (long)(System.Math.Round(System.Math.Log(System.Math.Max(1, s_save.GetProfile().m_currentMoney), 2)));
-      properties["timePlayedLog2"] = (int)(Mathf.RoundToInt(Mathf.Log(System.Math.Max(1f, s_save.GetPlayTime()), 2)));
+      properties["timePlayedLog2"] = Mathf.RoundToInt(Mathf.Log(System.Math.Max(1f, s_save.GetPlayTime()), 2));
       properties["maxBrick"] = s_save.GetMaxLevelReached();
       properties["totalMoneyLog2"] = (long)(System.Math.Round(System.Math.Log(System.Math.Max(1, s_save.GetProfile().m_totalMoneyEarned), 2)));
     }
