@@ -43,16 +43,15 @@ public class CloudBucket : MonoBehaviour {
         // which stops both scrolling and spawning.
         m_speed = m_speed * (1.0f - layer.m_factor);
 
-        // Despite its name this is the strip width in units, so the fill covers that width plus
-        // WIDEST_CLOUD.
-        float timeToCross = Mathf.Abs(m_xEnd - m_xStart);
+        // The fill covers the strip width plus WIDEST_CLOUD.
+        float stripWidth = Mathf.Abs(m_xEnd - m_xStart);
         float x = 0.0f;
         float speed = m_speed;
 
         // With no speed, spacing uses a speed of 1 so the loop still advances and ends.
         if (speed <= 0.0001) speed = 1.0f;
 
-        while (x < timeToCross + WIDEST_CLOUD)
+        while (x < stripWidth + WIDEST_CLOUD)
         {
             // Gaps match what the spawn coroutine produces, a random delay times the speed; for
             // example, delays of 0.1 to 2 at speed 1.5 give gaps of 0.15 to 3 units.
@@ -121,14 +120,14 @@ public class CloudBucket : MonoBehaviour {
     {
         if (m_nextColorUpdate <= Time.timeSinceLevelLoad)
         {
-            Color color1 = m_topColor.Evaluate(TimeOfDay.halfDayTime);
-            Color color2 = m_bottomColor.Evaluate(TimeOfDay.halfDayTime);
+            Color topColor = m_topColor.Evaluate(TimeOfDay.halfDayTime);
+            Color bottomColor = m_bottomColor.Evaluate(TimeOfDay.halfDayTime);
 
             foreach (Cloud cloud in m_clouds)
             {
                 if (cloud.gameObject.activeSelf)
                 {
-                    cloud.SetColor(color1, color2);
+                    cloud.SetColor(topColor, bottomColor);
                 }
             }
 
