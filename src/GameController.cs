@@ -381,14 +381,14 @@ public class GameController : MonoBehaviour
                 loseCoins = "- " + moneyLost.ToString() + " coins";
             m_save.Save();
 
-            float prinzelDelay = 4.0f * Time.timeScale;
+            float laughDelay = 4.0f * Time.timeScale;
 
             m_camera.PanToPosition( m_cannon.GetCannonPos(), 1.0f, m_camera.m_minSize );
 
             m_gameOverScreen.StartGameOver( loseCoins );
             GameUI.TweenObjectIn( m_gameOverScreen.GetComponent<UIPanel>() );
 
-            StartCoroutine( DeathStartCoroutine( prinzelDelay, oldCastle, oldProgression, showContinueOptions ) );
+            StartCoroutine( DeathStartCoroutine( laughDelay, oldCastle, oldProgression, showContinueOptions ) );
         }
     }
 
